@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class Common : MonoBehaviour {
+	public static bool noNeedEffect;
+}
