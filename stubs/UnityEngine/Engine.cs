@@ -37,7 +37,7 @@ namespace UnityEngine
         internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         internal static readonly List<KeyValuePair<Object, float>> doomed = new List<KeyValuePair<Object, float>>();
         private static readonly List<Coroutine> coroutines = new List<Coroutine>();
-        private static readonly Dictionary<string, MethodInfo> messages = new Dictionary<string, MethodInfo>();
+        private static readonly Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();
         internal static HashSet<KeyCode> held = new HashSet<KeyCode>();
         internal static HashSet<KeyCode> wasHeld = new HashSet<KeyCode>();
         internal static string pendingScene;
@@ -145,7 +145,7 @@ namespace UnityEngine
         // calls a script's message (Awake, Start, Update, OnDestroy) if it has one; an exception is logged, as Unity does
         private static object Send(MonoBehaviour b, string message)
         {
-            string key = b.GetType().FullName + "." + message;
+            (Type, string) key = (b.GetType(), message);
             MethodInfo m;
             if (!messages.TryGetValue(key, out m))
             {
@@ -255,7 +255,7 @@ namespace UnityEngine
 
         public static float realtimeSinceStartup
         {
-            get { return Engine.frame / 60f; }
+            get { return time; }
         }
     }
 
