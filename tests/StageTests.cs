@@ -49,6 +49,24 @@ public class StageTests
 	}
 
 	[Fact]
+	public void A_stage_file_with_rows_wider_than_the_field_builds_its_minimap_and_field_from_the_first_eleven_columns()
+	{
+		string wide = "{\"grids\":[\"000000000000\",\"01S1Aa11111b\",\"000000000000\"],\"time\":30,\"life\":1,\"interval\":600,\"rank\":0}";
+		Saves.Reset();
+		Game.Start( "Menu" );
+		Engine.Assets["StageData/Cave/json/00"] = new TextAsset { text = wide };
+		Game.Run( 2 );
+		Game.Press( KeyCode.Z );
+		Assert.Equal( 1f, Assert.Single( Object.FindObjectsOfType<Minituare>() ).GetComponent<MeshFilter>().mesh.uv[( 1 * 11 + 10 ) * 4].x );
+
+		Game.Start( "Main" );
+		Engine.Assets["StageData/Cave/json/00"] = new TextAsset { text = wide };
+		Game.Run( 90 );
+		Assert.Equal( MapChip.Chip.NORMAL, Field.Grid[10, 1].Kind );
+		Assert.Equal( 2, Object.FindObjectsOfType<NoteObj>().Length );
+	}
+
+	[Fact]
 	public void A_super_push_slides_to_the_edge_and_two_noise_notes_do_not_match()
 	{
 		Game.Start( "Main" );

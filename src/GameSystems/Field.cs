@@ -110,7 +110,7 @@ public class Field : MonoBehaviour {
         int maxx = 0;
         masterTime = mj.time;
         for (int i = 0; i < Mathf.Min(11, mj.grids.Length);i++) {
-            for(int j=0;j<Mathf.Min(mj.grids[lasty - i].Length );j++){
+            for(int j=0;j<Mathf.Min(11, mj.grids[lasty - i].Length );j++){
 
                 char c = '8';
                 try{
@@ -172,7 +172,7 @@ public class Field : MonoBehaviour {
 
         headData = mj;
         for (int i = 0; i < Mathf.Min(11, mj.grids.Length);i++) {
-            for(int j=0;j < Mathf.Min(mj.grids[lasty - i].Length ); j++){
+            for(int j=0;j < Mathf.Min(11, mj.grids[lasty - i].Length ); j++){
                 char c = mj.grids[lasty -i][j];
                 switch (c) {
                     case '0':
