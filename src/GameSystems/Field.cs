@@ -82,7 +82,7 @@ public class Field : MonoBehaviour {
     }
 
     void SetPanel(BYMObj nextObj , int rx , int ry){
-        NoteObj neNote= (Instantiate(notePrefab) as GameObject).GetComponent<NoteObj>();
+        NoteObj neNote= Instantiate(notePrefab).GetComponent<NoteObj>();
         neNote.transform.SetParent(transform);
         neNote.transform.localScale = Vector3.one * 0.9f;
         neNote.transform.localPosition = new Vector3(rx  , ry , 0);
@@ -146,7 +146,7 @@ public class Field : MonoBehaviour {
         transform.parent.localPosition = new Vector3(maxx , lasty , 0) * -0.175f * 0.5f ;
         for (int i = 0; i < 11;i++) {
             for(int j = 0 ;j < 11; j++){
-                GameObject c = Instantiate(chipOrg) as GameObject;
+                GameObject c = Instantiate(chipOrg);
                 c.transform.SetParent(transform);
                 c.SetActive(true);
                 MapChip nc = c.GetComponent<MapChip>();
@@ -423,7 +423,7 @@ public class Field : MonoBehaviour {
         BYMObj nextObj = PopStack();
         nextObj.noiz = isNoiz;
 
-        ShadeObj shde = (Instantiate(shadePrefab) as GameObject).GetComponent<ShadeObj>();
+        ShadeObj shde = Instantiate(shadePrefab).GetComponent<ShadeObj>();
         shde.transform.SetParent(transform);
         shde.transform.localScale = Vector3.one * 0.9f;
         shde.transform.localPosition = new Vector3(rx , ry , 0);
@@ -464,7 +464,7 @@ public class Field : MonoBehaviour {
         }
         
         if(CheckEmpty(nx ,ny , true)){
-            Thunder nt = (Instantiate(ThunderPrefab) as GameObject).GetComponent<Thunder>();
+            Thunder nt = Instantiate(ThunderPrefab).GetComponent<Thunder>();
             nt.Sets(p.x,p.y,sx,sy,p.l , p.datail.num , p.datail.col);
             nt.transform.SetParent(transform);
             nt.transform.localScale = Vector3.one;

@@ -180,7 +180,7 @@ public class NoteObj : MonoBehaviour {
     public void Start2(){
         state = NoteState.Normal;
         MeshRenderer render = GetComponent<MeshRenderer>();
-        myMat = MeshRenderer.Instantiate(GetComponent<MeshRenderer>().material) as Material;
+        myMat = MeshRenderer.Instantiate(GetComponent<MeshRenderer>().material);
         render.material = myMat;
         MakeMesh();
     }

@@ -144,7 +144,7 @@ public class MenuSystem : MonoBehaviour
 		int num = ( openedMax + 9 ) / 10;
 		for( int i = 0 ; i < num ; i++ )
 		{
-			GameObject areaObj = GameObject.Instantiate( areaPrefab ) as GameObject;
+			GameObject areaObj = GameObject.Instantiate( areaPrefab );
 			areaObj.transform.SetParent( areaMaster );
 			areaObj.transform.localScale = new Vector3( 1, 1, 1 ) * 0.4f;
 			areaObj.SetActive( true );
@@ -179,7 +179,7 @@ public class MenuSystem : MonoBehaviour
 		
 		for( int i = 0 ; i < num ; i++ )
 		{
-			GameObject stageObj = GameObject.Instantiate( stagePrefab ) as GameObject;
+			GameObject stageObj = GameObject.Instantiate( stagePrefab );
 			stageObj.transform.SetParent( areaRing[selectedAreaNum].transform );
 			stageObj.transform.localScale = new Vector3( 1, 0.1f, 1 ) * 0.4f;
 			stageObj.transform.localPosition = Vector3.zero;

@@ -19,7 +19,7 @@ public class ShadeObj : MonoBehaviour
 	    
 		if( !Stigma.Imas( x, y ) && Field.Grid[ x, y ].haveNote == null && Time.realtimeSinceStartup - wakeTime > 2f )
 		{
-			GameObject noteObj = Instantiate( Field.NotePrefab ) as GameObject;
+			GameObject noteObj = Instantiate( Field.NotePrefab );
 			noteObj.transform.SetParent( transform.parent );
 			noteObj.transform.localScale = Vector3.one * 0.9f;
 			noteObj.transform.localPosition = new Vector3( x, y, 0 );
@@ -50,7 +50,7 @@ public class ShadeObj : MonoBehaviour
 		wakeTime = Time.realtimeSinceStartup;
 		
 		MeshRenderer mr = GetComponent<MeshRenderer>();
-		myMat = Instantiate( GetComponent<MeshRenderer>().material ) as Material;
+		myMat = Instantiate( GetComponent<MeshRenderer>().material );
 		mr.material = myMat;
 		
 		MakeMesh();

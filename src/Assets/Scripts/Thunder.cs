@@ -66,7 +66,7 @@ public class Thunder : MonoBehaviour
     private void Start2()
     {
         MeshRenderer mr = GetComponent<MeshRenderer>();
-        myMat = Instantiate( GetComponent<MeshRenderer>().material ) as Material;
+        myMat = Instantiate( GetComponent<MeshRenderer>().material );
         mr.material = myMat;
 
         MakeMesh();

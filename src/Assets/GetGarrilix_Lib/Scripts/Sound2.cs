@@ -86,14 +86,14 @@ public class Sound2 : MonoBehaviour {
 
     private void _PlaySE(string seName, bool is3d, Vector3 pos, bool beyond) {
         LoadSE(seName);
-        GameObject kore = Instantiate(audioObj, pos, Quaternion.identity) as GameObject;
+        GameObject kore = Instantiate(audioObj, pos, Quaternion.identity);
         kore.hideFlags = HideFlags.HideInHierarchy;
         if (beyond) { DontDestroyOnLoad(kore); }
         kore.GetComponent<OneShotSrc2>().PlaySE( seList[seName] , is3d);
     }
 
     private void _PlaySE(AudioClip kore, bool is3d , Vector3 pos , bool beyond) {
-        GameObject obj = Instantiate(audioObj, pos, Quaternion.identity) as GameObject;
+        GameObject obj = Instantiate(audioObj, pos, Quaternion.identity);
         if (beyond) { DontDestroyOnLoad(obj); }
         obj.hideFlags = HideFlags.HideInHierarchy;
         obj.GetComponent<OneShotSrc2>().PlaySE(kore, is3d);
