@@ -98,10 +98,8 @@ public class Field : MonoBehaviour {
     float noizNext;
     public void MakeStage(string filePath , ref float masterTime, ref Stigma stigma ){
 
-        string json = string.Empty;
-        TextAsset wang = Resources.Load(filePath) as TextAsset;
-        json = wang.text;
-        MapJson mj = JsonMapper.ToObject<MapJson>(json);
+        TextAsset textAsset = Resources.Load(filePath) as TextAsset;
+        MapJson mj = JsonMapper.ToObject<MapJson>(textAsset.text);
 
 
         grid = new MapChip[11, 11];
@@ -265,8 +263,7 @@ public class Field : MonoBehaviour {
             }
         }
         }
-        int cnt = objStack.Count;
-        int r = Random.Range(0 , cnt);
+        int r = Random.Range(0 , objStack.Count);
         LinkedListNode<BYMObj> c = objStack.First;
         for (int i = 0; i < r; i++) {
             c = c.Next;
@@ -284,8 +281,7 @@ public class Field : MonoBehaviour {
         Haletion();
         LinkedListNode<Thunder> linkedList = thunderList.First;
         while(linkedList != null){
-          bool flag = linkedList.Value.EightMove();
-            if(flag){
+            if(linkedList.Value.EightMove()){
                 LinkedListNode<Thunder> nLinkedList = linkedList.Next;
                 Destroy(linkedList.Value.gameObject);
                 thunderList.Remove(linkedList);
@@ -361,7 +357,7 @@ public class Field : MonoBehaviour {
     }
 
     public void MasterMove(){
-        timeText.text = Mathf.Max(0 , (int)MainSystem.MasterTime ).ToString("D3");;
+        timeText.text = Mathf.Max(0 , (int)MainSystem.MasterTime ).ToString("D3");
         leftText.text = leftNoiz.ToString("D3");
         if(MainSystem.MasterTime >= 0 && headData.interval > 0 && MainSystem.MasterTime < next){
 
@@ -408,7 +404,7 @@ public class Field : MonoBehaviour {
 
         List<int> mp = new List<int>();
         for(int j = 0 ;j < 11 ;j ++){
-            for(int i = 0 ;i < 11 ; i++){;
+            for(int i = 0 ;i < 11 ; i++){
                 if(Grid[ i , j].Kind != MapChip.Chip.NORMAL)continue;
                 if(Grid[ i , j].haveNote != null)continue;
                 if(Grid[ i , j].haveShade != null)continue;

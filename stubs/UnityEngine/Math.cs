@@ -159,13 +159,6 @@ namespace UnityEngine
         public static int Clamp(int value, int min, int max) { return value < min ? min : value > max ? max : value; }
         public static float Clamp01(float value) { return value < 0 ? 0 : value > 1 ? 1 : value; }
 
-        public static int Min(params int[] values)
-        {
-            int min = values.Length > 0 ? values[0] : 0;
-            foreach (int v in values) min = Min(min, v);
-            return min;
-        }
-
         // gradient noise on the integer lattice, from 0 to 1
         public static float PerlinNoise(float x, float y)
         {

@@ -192,11 +192,9 @@ public class MenuSystem : MonoBehaviour
 				+ i.ToString( "D2" )
 				;
 				
-			TextAsset to = Resources.Load( areaDir ) as TextAsset;
+			TextAsset textAsset = Resources.Load( areaDir ) as TextAsset;
 			
-			string te = to.text;
-			
-			MapJson map = LitJson.JsonMapper.ToObject<MapJson>( te );
+			MapJson map = LitJson.JsonMapper.ToObject<MapJson>( textAsset.text );
 			
 			stageObj.GetComponent<Minituare>().MakeMesh( map );
 			

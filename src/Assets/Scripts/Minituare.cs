@@ -9,7 +9,7 @@ public class Minituare : MonoBehaviour
 		int vy = map.grids.Length - 1;
 		for( int i = 0 ; i < Mathf.Min( nums, map.grids.Length ) ; i++ )
 		{
-			for( int j = 0 ; j < Mathf.Min( new int[]{ nums, map.grids[ vy-i ].Length } ) ; j++ )
+			for( int j = 0 ; j < Mathf.Min( nums, map.grids[ vy-i ].Length ) ; j++ )
 			{
 				char letter = '8';
 				try{ letter = map.grids[ vy-i ][ j ]; }catch{ Debug.LogError("i,j"+j+","+i); }

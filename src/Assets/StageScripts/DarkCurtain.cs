@@ -3,8 +3,7 @@ using System.Collections;
 
 public class DarkCurtain : MonoBehaviour {
     public static GameObject FadeOut() {
-        GameObject g = Instantiate(Resources.Load("FadeOuter")) as GameObject;
-        return g;
+        return Instantiate(Resources.Load("FadeOuter")) as GameObject;
     }
     public IEnumerator MyLife() {
         GetComponent<MeshRenderer>().sortingLayerName = "Most";

@@ -131,7 +131,7 @@ public class Rez : MonoBehaviour {
 
     RezPhase NowPhase {
         get {
-            return data.phases[phase % data.phases.Length]; ;
+            return data.phases[phase % data.phases.Length];
         }
     }
 
