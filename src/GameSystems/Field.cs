@@ -205,21 +205,21 @@ public class Field : MonoBehaviour {
 
 
                     default:{
-                        BYMObj hoge= new BYMObj();
+                        BYMObj obj= new BYMObj();
                         int sw = 0;
 
                         if(c >= 'a' && c <= 'z') {
 
-                            hoge.noiz = false;
+                            obj.noiz = false;
                             sw = c - 'a';
                         }else{
                             inNoiz++;
-                            hoge.noiz = true;
+                            obj.noiz = true;
                             sw = c - 'A';
                         }
-                        hoge.col =(NColor) (sw / 4);
-                        hoge.num = sw % 4 ;
-                        SetPanel(hoge , j, i);
+                        obj.col =(NColor) (sw / 4);
+                        obj.num = sw % 4 ;
+                        SetPanel(obj , j, i);
                         break;
                     }
 
@@ -279,32 +279,32 @@ public class Field : MonoBehaviour {
         thunding = false;
         pTime = Time.realtimeSinceStartup;
         Haletion();
-        LinkedListNode<Thunder> linkedList = thunderList.First;
-        while(linkedList != null){
-            if(linkedList.Value.EightMove()){
-                LinkedListNode<Thunder> nLinkedList = linkedList.Next;
-                Destroy(linkedList.Value.gameObject);
-                thunderList.Remove(linkedList);
-                linkedList = nLinkedList;
+        LinkedListNode<Thunder> node = thunderList.First;
+        while(node != null){
+            if(node.Value.EightMove()){
+                LinkedListNode<Thunder> nextNode = node.Next;
+                Destroy(node.Value.gameObject);
+                thunderList.Remove(node);
+                node = nextNode;
             }else{
-                linkedList = linkedList.Next;
+                node = node.Next;
             }
         }
         if(thunding)Rez.PlaySE("Thunder");
         if(chained)Rez.PlaySE("Chain");
 
-        while(qqq.Count > 0){
-            QBreak(qqq.Dequeue());
+        while(qBreakOrders.Count > 0){
+            QBreak(qBreakOrders.Dequeue());
         }
 
     }
-    struct QQ{
+    struct QBreakOrder{
         public int x; public int y;
         public NColor col;
     }
-    Queue<QQ> qqq = new Queue<QQ>();
+    Queue<QBreakOrder> qBreakOrders = new Queue<QBreakOrder>();
 
-    void QBreak(QQ q){
+    void QBreak(QBreakOrder q){
         for (int j = 0; j < 11; j++) {
             for (int i = 0; i < 11; i++) {
                 if (Grid [i, j].haveNote == null)
@@ -419,20 +419,20 @@ public class Field : MonoBehaviour {
         BYMObj nextObj = PopStack();
         nextObj.noiz = isNoiz;
 
-        ShadeObj shde = Instantiate(shadePrefab).GetComponent<ShadeObj>();
-        shde.transform.SetParent(transform);
-        shde.transform.localScale = Vector3.one * 0.9f;
-        shde.transform.localPosition = new Vector3(rx , ry , 0);
-        shde.Sets(nextObj , rx , ry);
+        ShadeObj shade = Instantiate(shadePrefab).GetComponent<ShadeObj>();
+        shade.transform.SetParent(transform);
+        shade.transform.localScale = Vector3.one * 0.9f;
+        shade.transform.localPosition = new Vector3(rx , ry , 0);
+        shade.Sets(nextObj , rx , ry);
 
-        grid[rx ,ry].haveShade = shde;
+        grid[rx ,ry].haveShade = shade;
 
     }
 
     public static void QBreakQueue(int x ,int y ,NColor Col){
-        QQ q = new QQ();
+        QBreakOrder q = new QBreakOrder();
         q.x = x; q.y =y; q.col = Col;
-        self.qqq.Enqueue(q);
+        self.qBreakOrders.Enqueue(q);
     }
 
 
@@ -473,11 +473,11 @@ public class Field : MonoBehaviour {
     }
     private void Haletion(){
         if(xFlag){
-            bool mono = false;
+            bool glowed = false;
             foreach(XDATA X in plasmaList){
-                if(XBreak(X))mono = true;
+                if(XBreak(X))glowed = true;
             }
-            if(mono) Rez.PlaySE("XBreak");
+            if(glowed) Rez.PlaySE("XBreak");
         }else{
             foreach(XDATA X in plasmaList){
                 CheckThunder(X ,-1,0);

@@ -46,11 +46,11 @@ public class DarkCurtain2 : MonoBehaviour {
 			if (!isLock) {
             	perm -= 0.075f;
 			}
-            float rrr = (1 - ((1 - perm) * (1 - perm)));
+            float eased = (1 - ((1 - perm) * (1 - perm)));
             for (int i = 0; i <= 128; i++)
             {
-                float level = Mathf.PerlinNoise(i / 6.7f, 0.5f) * Mathf.PerlinNoise(i / 6.7f, 0.5f) * rrr * 128;
-                vertices[i * 2 + 1] = new Vector3(i - 64, -level - rrr * 136, 0);
+                float level = Mathf.PerlinNoise(i / 6.7f, 0.5f) * Mathf.PerlinNoise(i / 6.7f, 0.5f) * eased * 128;
+                vertices[i * 2 + 1] = new Vector3(i - 64, -level - eased * 136, 0);
             }
             m.vertices = vertices;
             m.RecalculateBounds();
