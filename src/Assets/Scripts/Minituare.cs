@@ -29,11 +29,11 @@ public class Minituare : MonoBehaviour
         Vector2[] uvs = new Vector2[484];
         int[] triangles = new int[726];
         
-        for( int i = 0 ; i < 11 ; i++ )
+        for( int i = 0 ; i < nums ; i++ )
         {
-        	for( int j = 0 ; j < 11 ; j++ )
+        	for( int j = 0 ; j < nums ; j++ )
         	{
-        		int nowWall = i*11 + j;
+        		int nowWall = i*nums + j;
         		vertices[nowWall*4 +0]= new Vector3( -1, 0, -1 ) * 0.5f * 0.9f + new Vector3( j - 5, 0, i - 5 );
         		vertices[nowWall*4 +1]= new Vector3( 1, 0, -1 ) * 0.5f * 0.9f + new Vector3( j - 5, 0, i - 5 );
         		vertices[nowWall*4 +2]= new Vector3(-1, 0, 1 ) * 0.5f * 0.9f + new Vector3( j - 5, 0, i - 5 );
